@@ -112,6 +112,11 @@ namespace CustomEffect
 		{
 		}
 
+		protected override SafeHandle CreateUnmanagedEffect()
+		{
+			return BitmapEffect.CreateBitmapEffectOuter();
+		}
+
 		/// <summary>
 		/// The native keys use the underscore names (ColorBalance_R and so on), not the C# property
 		/// names. Renaming either side breaks the link without any error.

@@ -120,6 +120,11 @@ namespace CustomEffect
 		{
 		}
 
+		protected override SafeHandle CreateUnmanagedEffect()
+		{
+			return BitmapEffect.CreateBitmapEffectOuter();
+		}
+
 		/// <summary>
 		/// The string keys must match the names the native effect expects. A misspelt key is not
 		/// caught here. Values go across unchanged, without range checks.
