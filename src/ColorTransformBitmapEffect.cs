@@ -137,35 +137,35 @@ namespace CustomEffect
 		}
 
 		/// <summary>
-		/// The base call copies the source values first. The assignments after it then replace
-		/// them, leaving Brightness at 2 and every other setting at 0 on the clone.
+		/// The base call copies the source values first. The assignments after it set each
+		/// setting on the clone to the source's value.
 		/// </summary>
 		protected override void CloneCore(Freezable sourceFreezable)
 		{
-			_ = (ColorTransformBitmapEffect)sourceFreezable;
+			ColorTransformBitmapEffect source = (ColorTransformBitmapEffect)sourceFreezable;
 			base.CloneCore(sourceFreezable);
-			ContrastValue = 0;
-			ColorBalanceR = 0;
-			ColorBalanceG = 0;
-			ColorBalanceB = 0;
-			Density = 0;
-			Brightness = 2;
+			ContrastValue = source.ContrastValue;
+			ColorBalanceR = source.ColorBalanceR;
+			ColorBalanceG = source.ColorBalanceG;
+			ColorBalanceB = source.ColorBalanceB;
+			Density = source.Density;
+			Brightness = source.Brightness;
 		}
 
 		/// <summary>
-		/// Same order as CloneCore: the base call copies the values, then the fixed values
-		/// overwrite them.
+		/// Same order as CloneCore: the base call copies the values, then the source's values
+		/// are set on the copy.
 		/// </summary>
 		protected override void GetCurrentValueAsFrozenCore(Freezable sourceFreezable)
 		{
-			_ = (ColorTransformBitmapEffect)sourceFreezable;
+			ColorTransformBitmapEffect source = (ColorTransformBitmapEffect)sourceFreezable;
 			base.GetCurrentValueAsFrozenCore(sourceFreezable);
-			ContrastValue = 0;
-			ColorBalanceR = 0;
-			ColorBalanceG = 0;
-			ColorBalanceB = 0;
-			Density = 0;
-			Brightness = 2;
+			ContrastValue = source.ContrastValue;
+			ColorBalanceR = source.ColorBalanceR;
+			ColorBalanceG = source.ColorBalanceG;
+			ColorBalanceB = source.ColorBalanceB;
+			Density = source.Density;
+			Brightness = source.Brightness;
 		}
 
 		/// <summary>
@@ -224,8 +224,8 @@ namespace CustomEffect
 		}
 
 		/// <summary>
-		/// The registration names use underscores to match the native keys. With no metadata, every
-		/// property defaults to 0, not to the default fields' values.
+		/// The registration names use underscores to match the native keys. Brightness takes its
+		/// default field's value through metadata; every other property defaults to 0.
 		/// </summary>
 		static ColorTransformBitmapEffect()
 		{
@@ -242,7 +242,7 @@ namespace CustomEffect
 			ColorBalanceGProperty = DependencyProperty.Register("ColorBalance_G", typeof(int), typeof(ColorTransformBitmapEffect));
 			ColorBalanceBProperty = DependencyProperty.Register("ColorBalance_B", typeof(int), typeof(ColorTransformBitmapEffect));
 			DensityProperty = DependencyProperty.Register("Density", typeof(int), typeof(ColorTransformBitmapEffect));
-			BrightnessProperty = DependencyProperty.Register("Brightness", typeof(int), typeof(ColorTransformBitmapEffect));
+			BrightnessProperty = DependencyProperty.Register("Brightness", typeof(int), typeof(ColorTransformBitmapEffect), new PropertyMetadata(defaultBrightness));
 		}
 	}
 }

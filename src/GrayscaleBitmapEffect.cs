@@ -151,28 +151,28 @@ namespace CustomEffect
 		{
 			// The cast throws InvalidCastException if the source is not a GrayscaleBitmapEffect,
 			// before any copying starts.
-			_ = (GrayscaleBitmapEffect)sourceFreezable;
+			GrayscaleBitmapEffect source = (GrayscaleBitmapEffect)sourceFreezable;
 			// The base call copies the source's property values. The assignments after it then
-			// replace those values on the new instance.
+			// set the source's values again on the new instance.
 			base.CloneCore(sourceFreezable);
-			Grayscale = true;
-			ConvertingOption = 0;
-			ContrastValue = 0;
-			Density = 0;
-			Brightness = 2;
-			MonoToneValue = 0;
+			Grayscale = source.Grayscale;
+			ConvertingOption = source.ConvertingOption;
+			ContrastValue = source.ContrastValue;
+			Density = source.Density;
+			Brightness = source.Brightness;
+			MonoToneValue = source.MonoToneValue;
 		}
 
 		protected override void GetCurrentValueAsFrozenCore(Freezable sourceFreezable)
 		{
-			_ = (GrayscaleBitmapEffect)sourceFreezable;
+			GrayscaleBitmapEffect source = (GrayscaleBitmapEffect)sourceFreezable;
 			base.GetCurrentValueAsFrozenCore(sourceFreezable);
-			Grayscale = true;
-			ConvertingOption = 0;
-			ContrastValue = 0;
-			Density = 0;
-			Brightness = 2;
-			MonoToneValue = 0;
+			Grayscale = source.Grayscale;
+			ConvertingOption = source.ConvertingOption;
+			ContrastValue = source.ContrastValue;
+			Density = source.Density;
+			Brightness = source.Brightness;
+			MonoToneValue = source.MonoToneValue;
 		}
 
 		protected override void CloneCurrentValueCore(Freezable sourceAnimatable)
@@ -235,8 +235,8 @@ namespace CustomEffect
 		}
 
 		/// <summary>
-		/// The properties are registered without metadata, so unset int values read as 0 and
-		/// Grayscale reads as false. They do not take the default fields' values.
+		/// Grayscale and Brightness take their default fields' values through metadata; the other
+		/// properties are registered without metadata, so unset values read as 0.
 		/// </summary>
 		static GrayscaleBitmapEffect()
 		{
@@ -246,12 +246,12 @@ namespace CustomEffect
 			defaultContrast = 0;
 			defaultConvertingOption = 0;
 			defaultGrayscale = true;
-			GrayscaleProperty = DependencyProperty.Register("Grayscale", typeof(bool), typeof(GrayscaleBitmapEffect));
+			GrayscaleProperty = DependencyProperty.Register("Grayscale", typeof(bool), typeof(GrayscaleBitmapEffect), new PropertyMetadata(defaultGrayscale));
 			ConvertingOptionProperty = DependencyProperty.Register("ConvertingOption", typeof(int), typeof(GrayscaleBitmapEffect));
 			MonoToneValueProperty = DependencyProperty.Register("MonoToneValue", typeof(int), typeof(GrayscaleBitmapEffect));
 			ContrastValueProperty = DependencyProperty.Register("ContrastValue", typeof(int), typeof(GrayscaleBitmapEffect));
 			DensityProperty = DependencyProperty.Register("Density", typeof(int), typeof(GrayscaleBitmapEffect));
-			BrightnessProperty = DependencyProperty.Register("Brightness", typeof(int), typeof(GrayscaleBitmapEffect));
+			BrightnessProperty = DependencyProperty.Register("Brightness", typeof(int), typeof(GrayscaleBitmapEffect), new PropertyMetadata(defaultBrightness));
 		}
 	}
 }
