@@ -173,7 +173,6 @@ namespace CustomEffect
 		/// </summary>
 		protected override void CloneCurrentValueCore(Freezable sourceAnimatable)
 		{
-			_ = (ColorTransformBitmapEffect)sourceAnimatable;
 			base.CloneCurrentValueCore(sourceAnimatable);
 		}
 

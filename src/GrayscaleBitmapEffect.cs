@@ -177,7 +177,6 @@ namespace CustomEffect
 
 		protected override void CloneCurrentValueCore(Freezable sourceAnimatable)
 		{
-			_ = (GrayscaleBitmapEffect)sourceAnimatable;
 			base.CloneCurrentValueCore(sourceAnimatable);
 			// Reading and writing the value back turns the current (possibly animated) value into
 			// a local value on the copy.
