@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media.Effects;
 
-// 프로젝트: CustomEffect, 클래스: CustomEffect.GrayscaleBitmapEffect
 namespace CustomEffect
 {
 	/// <summary>
