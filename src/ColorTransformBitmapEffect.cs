@@ -136,8 +136,8 @@ namespace CustomEffect
 		}
 
 		/// <summary>
-		/// The base call copies the source values first. The assignments after it set each
-		/// setting on the clone to the source's value.
+		/// The base call copies the source values first. The assignments after it then replace
+		/// them with the source's values on the clone.
 		/// </summary>
 		protected override void CloneCore(Freezable sourceFreezable)
 		{
